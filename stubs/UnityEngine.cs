@@ -129,6 +129,7 @@ namespace UnityEngine
     public class Object
     {
         public string name;
+        internal bool destroyed;
         internal static readonly List<GameObject> scene = new List<GameObject>();
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent = null)
@@ -159,7 +160,11 @@ namespace UnityEngine
 
         internal object MemberwiseCopy() => MemberwiseClone();
 
-        public static void Destroy(GameObject obj) => scene.Remove(obj);
+        public static void Destroy(Object obj)
+        {
+            obj.destroyed = true;
+            scene.Remove(obj as GameObject);
+        }
 
         public static void DontDestroyOnLoad(Object target) => (target as GameObject ?? ((Component)target).gameObject).kept = true;
 

@@ -81,7 +81,9 @@ public class GameTests
         TreeCreator tree = StartGame(600, 100);
         Program.Do("wait 1");
         Vector3 before = tree.treeEnd.position;
+        Mesh shown = Meshes().Last();
         Program.Do("wait 0.02");
+        Assert.True(shown.destroyed);
         Vector3 start = tree.treeStart.position, tip = tree.treeEnd.position;
         Vector3 mouse = Camera.main.ScreenToWorldPoint(new Vector3(600, 100, 303));
         Assert.Equal(0, Vector3.Distance(tip, Vector3.Lerp(before, mouse, 0.5f / 60)), 0.001);

@@ -93,10 +93,9 @@ public class TreeCreator : MonoBehaviour
             multi += 2;
         }
 
-        mesh.RecalculateNormals();
-        newpart.GetComponent<MeshFilter>().mesh.RecalculateTangents();
-
         mesh.triangles = triangles.Reverse().ToArray();
+        mesh.RecalculateNormals();
+        mesh.RecalculateTangents();
 
         newpart.GetComponent<MeshFilter>().mesh = mesh;
 
@@ -142,6 +141,7 @@ public class TreeCreator : MonoBehaviour
         mesh.RecalculateNormals();
         mesh.RecalculateTangents();
 
+        Destroy(endMesh.GetComponent<MeshFilter>().mesh);
         endMesh.GetComponent<MeshFilter>().mesh = mesh;
     }
 
