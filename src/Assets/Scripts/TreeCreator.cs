@@ -134,8 +134,7 @@ public class TreeCreator : MonoBehaviour
             multi += 2;
         }
 
-        mesh.triangles = triangles;
-        mesh.triangles = mesh.triangles.Reverse().ToArray();
+        mesh.triangles = triangles.Reverse().ToArray();
         mesh.normals = new Vector3[mesh.vertices.Count()];
 
         mesh.RecalculateNormals();
@@ -157,7 +156,7 @@ public class TreeCreator : MonoBehaviour
         for (int i = 0; i < points.Length; i++)
         {
             Vector3 dir = UnityEngine.Random.insideUnitCircle * 20;
-            points[i].position = new Vector3(dir.x + treeStart.position.x, 0 + treeStart.position.y, dir.y + treeStart.position.z);
+            points[i].position = new Vector3(dir.x + treeStart.position.x, treeStart.position.y, dir.y + treeStart.position.z);
 
         }
 
@@ -246,13 +245,9 @@ public class TreeCreator : MonoBehaviour
         //Allows tree to be updated once a frame.
         //Code to update the length and rotation of the collider on the end of tree
         if (endmoving) {
-            Vector2 mousepos = Input.mousePosition;
-            Vector3 pos;
-
-
             Vector3 mp = Input.mousePosition;
             mp.z = 303;
-            pos = Camera.main.ScreenToWorldPoint(mp);
+            Vector3 pos = Camera.main.ScreenToWorldPoint(mp);
 
 
 
@@ -266,13 +261,13 @@ public class TreeCreator : MonoBehaviour
                 Quaternion rot = Quaternion.LookRotation(dir.normalized);
                 collision.transform.rotation = rot;
 
-                float dist = Vector3.Distance(treeStart.position, treeEnd.transform.position);
+                float dist = Vector3.Distance(treeStart.position, treeEnd.position);
 
                 float X = treeEnd.position.x + (treeStart.position.x - treeEnd.position.x) / 2;
                 float Y = treeEnd.position.y + (treeStart.position.y - treeEnd.position.y) / 2;
                 collision.transform.position = new Vector3(X, Y, collision.transform.position.z);
 
-                collision.transform.GetChild(0).transform.localScale = new Vector3(20, 20, dist);
+                collision.transform.GetChild(0).localScale = new Vector3(20, 20, dist);
                 if (Input.GetMouseButtonDown(0))
                 {
                     createStop();
