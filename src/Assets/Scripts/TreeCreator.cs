@@ -160,25 +160,25 @@ public class TreeCreator : MonoBehaviour
 
         }
 
-        int INDEX = 0;
+        int leftmost = 0;
 
         result = new HashSet<Transform>();
         usedpoints = new List<Transform>();
         for (int i = 1; i < points.Length; i++)
         {
-            if (points[INDEX].position.x > points[i].position.x)
+            if (points[leftmost].position.x > points[i].position.x)
             {
-                INDEX = i;
+                leftmost = i;
             }
 
         }
 
-        result.Add(points[INDEX]);
-        usedpoints.Add(points[INDEX]);
+        result.Add(points[leftmost]);
+        usedpoints.Add(points[leftmost]);
         prevPoints.Clear();
-        List<Transform> colin = new List<Transform>();
+        List<Transform> collinear = new List<Transform>();
         usedpoints = new List<Transform>();
-        Transform p = points[INDEX];
+        Transform p = points[leftmost];
 
         while (true)
         {
@@ -196,28 +196,28 @@ public class TreeCreator : MonoBehaviour
                 if (val > 0)
                 {
                     q = points[i];
-                    colin = new List<Transform>();
+                    collinear = new List<Transform>();
                 }
                 else if (val == 0)
                 {
                     if (Vector2.Distance(p.position, q.position) < Vector2.Distance(p.position, points[i].position))
                     {
-                        colin.Add(q);
+                        collinear.Add(q);
                         q = points[i];
                     }
                     else
                     {
-                        colin.Add(points[i]);
+                        collinear.Add(points[i]);
                     }
                 }
             }
 
-            foreach (var tr in colin)
+            foreach (var tr in collinear)
             {
                 result.Add(tr);
                 usedpoints.Add(tr);
             }
-            if (q == points[INDEX])
+            if (q == points[leftmost])
             {
                 createPoly();
                 break;
